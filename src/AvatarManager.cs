@@ -1,5 +1,4 @@
 using UnityEngine;
-using VoxelSpaceShipWars.View;
 
 public class AvatarManager : MonoBehaviour
 {

@@ -5,7 +5,12 @@ public enum GameStateEnum
 {
 	BootGame,
 	MainMenu,
-	Playing
+	Playing,
+	MENU,
+	BUYING,
+	LOADING,
+	LOADED,
+	PLAYING
 }
 
 public abstract class GameState : MonoBehaviour

@@ -31,6 +31,10 @@ public class UIManagerOpenVR : UIManager
 
 	public override void UpdateLoaded()
 	{
+		if (Input.GetButtonDown("Fire1"))
+		{
+			IController<GameController>.Instance.ChangeState(GameStateEnum.PLAYING);
+		}
 	}
 
 	public override void ExitLoaded()

@@ -4,9 +4,22 @@ using UnityEngine;
 using Oculus.Platform;
 using Oculus.Platform.Models;
 
-public class OculusMultiplayerManager : MonoBehaviour 
+public class PlatformManager : MonoBehaviour 
 {
 	#region Property
+	public static PlatformManager Instance;
+	public enum MatchState
+	{
+		IDLE,
+		WAITING_IN_QUEUE,
+		WAITING_TO_SETUP_MATCH
+	}
+	public MatchState CurrentState = MatchState.IDLE;
+	public P2PManager P2PManager;
+	public VoipManager VoipManager;
+	public AvatarManager AvatarManager;
+	public MatchmakingManager MatchmakingManager;
+	public GameObject MatchmakingMessageBoxPrefab;
 	private Room ConnectedRoom;
 	public GameObject PrefabLocalAvatar;
 	public GameObject PrefabRemoteAvatar;
@@ -25,6 +38,7 @@ public class OculusMultiplayerManager : MonoBehaviour
 	/// </summary>
 	public void Awake()
     {
+		Instance = this;
 		// 0 means the logged-in user reply has not arrived yet. ConnectUsers waits on this value.
 		currentUserID = 0;
 		// Core has to be initialized before any platform request is made.
@@ -41,12 +55,73 @@ public class OculusMultiplayerManager : MonoBehaviour
 		SpawnPoints = GameObject.FindGameObjectsWithTag("SpawnPoint");
 		UsersToReceive = new Dictionary<ulong, GameObject>();
 		UsersToSend = new Dictionary<ulong, GameObject>();
+		Net.SetPeerConnectRequestCallback(PeerConnectRequestCallback);
+	}
+
+	void Update()
+	{
+		Request.RunCallbacks();
 	}
 	#endregion
 	
 	#endregion
 
 	#region OculusMultiplayer
+	public static ulong MyID
+	{
+		get
+		{
+			return Instance.currentUserID;
+		}
+	}
+
+	public static P2PManager P2P
+	{
+		get
+		{
+			return Instance.P2PManager;
+		}
+	}
+
+	/// <summary>
+	/// Queues in the current scenario's pool; the state moves on once the match room is joined.
+	/// </summary>
+	public void PlayOnline()
+	{
+		CurrentState = MatchState.WAITING_IN_QUEUE;
+		MatchmakingManager.EnqueueResultCallback = OnEnqueueResult;
+		MatchmakingManager.QueueForMatch();
+	}
+
+	private void OnEnqueueResult(bool successful)
+	{
+		if (successful)
+		{
+			CurrentState = MatchState.WAITING_TO_SETUP_MATCH;
+		}
+		else
+		{
+			Cancel();
+		}
+	}
+
+	/// <summary>
+	/// Leaves the queue and the room and closes the peers; the ride goes on as a single player.
+	/// </summary>
+	public void Cancel()
+	{
+		MatchmakingManager.LeaveQueue();
+		P2PManager.CloseAll();
+		CurrentState = MatchState.IDLE;
+		IController<GameController>.Instance.SimulationType = SimulationType.SINGLEPLAYER;
+	}
+
+	public static void TerminateWithError(Message msg)
+	{
+		Debug.LogError(msg.GetError().Message);
+		Instance.Cancel();
+	}
+
 	#region Matchmaking Process
 
 	private IEnumerator Matchmaking()

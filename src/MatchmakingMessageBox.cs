@@ -1,0 +1,7 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class MatchmakingMessageBox : MonoBehaviour
+{
+	public Text Message1;
+}

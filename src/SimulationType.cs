@@ -1,0 +1,5 @@
+public enum SimulationType
+{
+	SINGLEPLAYER,
+	MULTIPLAYER
+}

@@ -1,0 +1,39 @@
+// Stand-in for the Unity VR Samples' VRInteractiveItem: an object the gaze raycaster goes over, out of and
+// clicks; each call raises its event.
+using System;
+using UnityEngine;
+
+public class VRInteractiveItem : MonoBehaviour
+{
+	public event Action OnOver;
+	public event Action OnOut;
+	public event Action OnClick;
+
+	public bool IsOver { get; private set; }
+
+	public void Over()
+	{
+		IsOver = true;
+		if (OnOver != null)
+		{
+			OnOver();
+		}
+	}
+
+	public void Out()
+	{
+		IsOver = false;
+		if (OnOut != null)
+		{
+			OnOut();
+		}
+	}
+
+	public void Click()
+	{
+		if (OnClick != null)
+		{
+			OnClick();
+		}
+	}
+}
