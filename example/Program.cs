@@ -55,20 +55,19 @@ public static class Program
 	static void Command(string[] words)
 	{
 		string argument = words.Length > 1 ? words[1] : "";
-		GameObject named;
 		switch (words[0])
 		{
 			case "wait":
 				Scenes.Run(float.Parse(argument, System.Globalization.CultureInfo.InvariantCulture));
 				return;
 			case "over":
-				Scenes.Named[argument].GetComponent<VRInteractiveItem>().Over();
+				Find(argument).GetComponent<VRInteractiveItem>().Over();
 				break;
 			case "out":
-				Scenes.Named[argument].GetComponent<VRInteractiveItem>().Out();
+				Find(argument).GetComponent<VRInteractiveItem>().Out();
 				break;
 			case "click":
-				Scenes.Named[argument].GetComponent<VRInteractiveItem>().Click();
+				Find(argument).GetComponent<VRInteractiveItem>().Click();
 				break;
 			case "fire":
 				Input.Press("Fire1");
@@ -81,8 +80,8 @@ public static class Program
 				break;
 			case "enter":
 			case "exit":
-				named = Scenes.Named[argument];
-				GameObject body = Scenes.Named[words.Length > 2 && words[2] == "cart" ? "Cart" : "Player"];
+				GameObject named = Find(argument);
+				GameObject body = Find(words.Length > 2 && words[2] == "cart" ? "Cart" : "Player");
 				if (words[0] == "enter")
 				{
 					Scenes.Enter(named, body);
@@ -93,7 +92,7 @@ public static class Program
 				}
 				break;
 			case "offtrack":
-				Scenes.Named["Cart"].GetComponent<TrackCart>().CurrentTrack = null;
+				Find("Cart").GetComponent<TrackCart>().CurrentTrack = null;
 				break;
 			case "player2":
 				Scenes.AddSecondPlayer(ulong.Parse(argument));
@@ -114,6 +113,16 @@ public static class Program
 		}
 		// Input applies to the next frames, so every command lets a few frames run.
 		Scenes.Run(0.1f);
+	}
+
+	static GameObject Find(string name)
+	{
+		GameObject gameObject;
+		if (!Scenes.Named.TryGetValue(name, out gameObject) || !gameObject)
+		{
+			throw new ArgumentException("there is no " + name + " in this scene");
+		}
+		return gameObject;
 	}
 
 	static string Active(string name)
