@@ -41,10 +41,9 @@ public class GameController : IController<GameController>
 
 	void Update()
 	{
-		GameState current = StateMachine.GetCurrentState();
-		if (current != null && !current.InTransition)
+		if (!StateMachine.GetCurrentState().InTransition)
 		{
-			current.UpdateState();
+			StateMachine.GetCurrentState().UpdateState();
 		}
 		UIManager.BackToMenu();
 	}

@@ -9,11 +9,8 @@ public class VRInteractiveItem : MonoBehaviour
 	public event Action OnOut;
 	public event Action OnClick;
 
-	public bool IsOver { get; private set; }
-
 	public void Over()
 	{
-		IsOver = true;
 		if (OnOver != null)
 		{
 			OnOver();
@@ -22,7 +19,6 @@ public class VRInteractiveItem : MonoBehaviour
 
 	public void Out()
 	{
-		IsOver = false;
 		if (OnOut != null)
 		{
 			OnOut();

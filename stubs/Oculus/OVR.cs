@@ -23,11 +23,6 @@ public static class OVRInput
 		return downFrame.TryGetValue(button, out frame) && frame == Time.frameCount;
 	}
 
-	public static bool Get(Button button)
-	{
-		return GetDown(button);
-	}
-
 	public static bool GetUp(Button button)
 	{
 		int frame;
@@ -107,7 +102,6 @@ public class OvrAvatar : MonoBehaviour
 	public ovrAvatarCapabilities Capabilities;
 	public EventHandler<PacketEventArgs> PacketRecorded;
 	public int ReceivedPackets;
-	public OvrAvatarPacket LastPacket;
 
 	const float packetInterval = 0.1f;
 	float sinceLastPacket = packetInterval;
@@ -136,6 +130,5 @@ public class OvrAvatar : MonoBehaviour
 		transform.position = packet.position;
 		transform.rotation = packet.rotation;
 		ReceivedPackets++;
-		LastPacket = packet;
 	}
 }

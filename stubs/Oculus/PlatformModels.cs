@@ -85,7 +85,6 @@ namespace Oculus.Platform
 		public ProductList GetProductList() { return data as ProductList; }
 		public PurchaseList GetPurchaseList() { return data as PurchaseList; }
 		public Purchase GetPurchase() { return data as Purchase; }
-		public NetworkingPeer GetNetworkingPeer() { return data as NetworkingPeer; }
 	}
 
 	public class Message<T> : Message
