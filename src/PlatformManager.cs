@@ -148,7 +148,7 @@ public class PlatformManager : MonoBehaviour
 		Oculus.Platform.Matchmaking.JoinRoom(message.GetRoom().ID, false);
 		ConnectedRoom = message.GetRoom();
 
-		for (int i = 0; i < ConnectedRoom.MatchedUsersOptional.Count; i++)
+		for (int i = 0; i < ConnectedRoom.UsersOptional.Count; i++)
 		{
 			if (ConnectedRoom.UsersOptional[i].ID != currentUserID)
 			{

@@ -357,11 +357,13 @@ public class ScenarioChooser : MonoBehaviour
 
 	IEnumerator OnSaleBlink()
 	{
-		while (CurrentScenario.OnSale)
+		Scenario scenario = CurrentScenario;
+		while (CurrentScenario == scenario && scenario.OnSale)
 		{
 			Subtitle.enabled = !Subtitle.enabled;
 			yield return new WaitForSeconds(Subtitle.enabled ? 1 : 0.5f);
 		}
+		Subtitle.enabled = true;
 	}
 
 	private void StopCart()

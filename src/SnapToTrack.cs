@@ -19,11 +19,11 @@ public class SnapToTrack : MonoBehaviour
 		{
 			Player player = other.transform.GetComponent<Player>();
 			ZenFulcrum.Track.TrackCart cart = player.cart;
-			Transform cartTr = cart.transform;
 
 			// Only a cart with no current track is attached, so entering again does nothing.
 			if(cart != null && cart.CurrentTrack == null)
 			{
+				Transform cartTr = cart.transform;
 				// The cart takes this trigger's rotation before it is put on the track, and its
 				// rigidbody is freed.
 				cartTr.rotation = tr.rotation;
