@@ -75,7 +75,7 @@ public class InAppPurchasedManagerOculus : InAppPurchasedManager
 		{
 			ShoppingProducts.Clear();
 		}
-		IAP.GetProductsBySKU((string[])null).OnComplete(GetProductsBySKUCallback);
+		IAP.GetProductsBySKU(null).OnComplete(GetProductsBySKUCallback);
 	}
 
 	private void GetProductsBySKUCallback(Message msg)

@@ -43,7 +43,7 @@ public class LightBlinking : MonoBehaviour
 		float interval = 1/fadeTime;
 		float timeToGo = 0.0f;
 		float alphaInitialValue = this.lightComponent.intensity;
-		float alphaActualValue = alphaInitialValue; ;
+		float alphaActualValue = alphaInitialValue;
 
 		while( timeToGo < 1 ) 
 		{

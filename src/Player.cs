@@ -92,10 +92,8 @@ public class Player : PlayerStarter
 	
 	void FixCameraPosition()
 	{
-		float yOffset = 0;
-		
 		// The GearVR offset is always used; Rift_YOffset is never read here.
-		yOffset = GearVR_YOffset;
+		float yOffset = GearVR_YOffset;
 	
 		LeftCameraSpawpoint.localPosition = new Vector3(LeftCameraSpawpoint.localPosition.x, yOffset, -0.7f);
 		RightCameraSpawpoint.localPosition = new Vector3(RightCameraSpawpoint.localPosition.x, yOffset, -0.7f);

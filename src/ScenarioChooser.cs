@@ -323,7 +323,7 @@ public class ScenarioChooser : MonoBehaviour
 			IController<GameController>.Instance.LastScenarioIndex = CurrentIndex;
 			CurrentScenario = Scenarios[CurrentIndex];
 
-			GameObject newCart = Instantiate(CurrentScenario.CartPrefab, StartPoint.position, StartPoint.rotation) as GameObject;
+			GameObject newCart = Instantiate(CurrentScenario.CartPrefab, StartPoint.position, StartPoint.rotation);
 			CurrentScenario.Cart = newCart.GetComponent<TrackCart>();
 			CurrentScenario.Cart.CurrentTrack = StartTrack;
 		}
